@@ -38,7 +38,7 @@ public class APIManager : MonoBehaviour {
     {
         // Keeps this manager, and the UserManager read after login, alive across scene loads.
         DontDestroyOnLoad(this.gameObject);
-        string SplitTester = "7 1";
+        string SplitTester = "7,1";
         string[] Split = SplitTester.Split(',');
         Vector2 Deserialized = new Vector2(float.Parse(Split[0]) , float.Parse(Split[1]));
       

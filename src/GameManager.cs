@@ -47,6 +47,7 @@ public class GameManager : MonoBehaviour
     Gamepiece lastDefenderMoved;
     float startTime;
     float journeyLength;
+    Coroutine turnTimer;
 
     /// <summary>
     /// In online mode the listener is registered in Awake, so opponent turns are received as soon
@@ -183,6 +184,12 @@ public class GameManager : MonoBehaviour
         }
         TurnNumber++;
         TextStats.text = "Player: " + TurnPlayerNumber + "\nTurn Number: " + TurnNumber;
+        // Each turn gets its own timer; the one for the turn before stops.
+        if (turnTimer != null)
+        {
+            StopCoroutine(turnTimer);
+        }
+        turnTimer = StartCoroutine(TurnTime());
         // Turning the overview camera off and on restarts it, so Cinemachine blends back to it
         // after an action camera.
         Overview.gameObject.SetActive(false);

@@ -141,5 +141,6 @@ public static class Scenes
         game.WinText = Add<Text>("WinText", game.WinUI);
         game.WinUI.SetActive(false);
         game.waitingScreen = Make("WaitingScreen", canvas, active: false);
+        game.waitingScreen.AddComponent<Text>().text = "Waiting for the opponent's move";
     }
 }

@@ -30,6 +30,21 @@ public class ChallengeManager : MonoBehaviour
         instance = this;
     }
 
+    /// <summary>
+    /// Removes each invite row whose challenge was accepted or declined.
+    /// </summary>
+    private void Update()
+    {
+        for (int i = gameInvites.Count - 1; i >= 0; i--)
+        {
+            if (gameInvites[i].GetComponent<GameInvite>().canDestroy)
+            {
+                Destroy(gameInvites[i]);
+                gameInvites.RemoveAt(i);
+            }
+        }
+    }
+
     public void GetChallengeInvites()
     {
         for (int i = 0; i < gameInvites.Count; i++)
@@ -57,6 +72,7 @@ public class ChallengeManager : MonoBehaviour
                     copy.transform.SetParent(inviteGrid.transform, false);
                     copy.GetComponent<GameInvite>().challengeID = challenge.ChallengeId;
                     copy.GetComponent<GameInvite>().inviteName = challenge.Challenger.Name;
+                    copy.GetComponent<GameInvite>().fbid = challenge.Challenger.ExternalIds.GetString("FB");
                     copy.GetComponent<GameInvite>().expireMsg = challenge.ExpiryDate.ToString();
 
                     gameInvites.Add(copy);

@@ -85,14 +85,22 @@ public class CreditScroll : MonoBehaviour
     }
     public void SinglePlayerClick()
     {
+        StartBoard(2);
+    }
+    public void AIPlayerClick()
+    {
+        StartBoard(1);
+    }
+    void StartBoard(int gameMode)
+    {
         //keeps APIManager alive across scenes
         GameObject.FindWithTag("APIManager").transform.parent = null;
         DontDestroyOnLoad(GameObject.FindWithTag("APIManager"));
 
 
         FGLEnhance.ShowInterstitialAd("default");
-        // Mode 2 is read by the loaded scene to choose single player.
-        PlayerPrefs.SetInt("GameMode", 2);
+        // The mode is read by the loaded scene: 2 chooses single player, 1 play against the AI.
+        PlayerPrefs.SetInt("GameMode", gameMode);
         GetComponent<AudioSource>().Play();
         SceneManager.LoadScene(1);
     }

@@ -137,15 +137,18 @@ public class GameManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// GameMode 1 plays against the AI, 2 is local hot-seat, and 3 is online. In modes 2 and 3
-    /// player 2 (the attacker) moves first. An online player who is not on turn keeps PlayerNumber
-    /// 0.
+    /// GameMode 1 plays against the AI, 2 is local hot-seat, and 3 is online. In every mode
+    /// player 2 (the attacker) moves first. An online player who is not on turn takes its side and
+    /// waits for the opponent's move.
     /// </summary>
     void Start()
     {
         if (PlayerPrefs.GetInt("GameMode") == 1)
         {
+            // The AI plays the attackers and opens; the local player defends.
             UseAI = true;
+            PlayerNumber = 1;
+            SetPlayerTurn(2, "AI");
         }
         else if (PlayerPrefs.GetInt("GameMode") == 2)
         {
@@ -167,6 +170,11 @@ public class GameManager : MonoBehaviour
                     SetPlayerTurn(1, UserManager.instance.UserName);
                     PlayerNumber = 1;
                 }
+            }
+            else
+            {
+                PlayerNumber = (CurrentGame.AttackerID == UserManager.instance.UserID) ? 2 : 1;
+                SetPlayerTurn(3 - PlayerNumber, UserManager.instance.UserName);
             }
         }
     }
@@ -190,6 +198,10 @@ public class GameManager : MonoBehaviour
             StopCoroutine(turnTimer);
         }
         turnTimer = StartCoroutine(TurnTime());
+        if (UseAI && playerNumber == 2)
+        {
+            AIMove();
+        }
         // Turning the overview camera off and on restarts it, so Cinemachine blends back to it
         // after an action camera.
         Overview.gameObject.SetActive(false);
@@ -613,8 +625,8 @@ public class GameManager : MonoBehaviour
 
     void Update()
     {
-        // GameMode 2 is local two-player: either side clicks on their own turn. GameMode 3 only
-        // accepts clicks when the local player number matches the turn.
+        // GameMode 2 is local two-player: either side clicks on their own turn. GameMode 3 and
+        // play against the AI only accept clicks when the local player number matches the turn.
         if (PlayerPrefs.GetInt("GameMode") == 2)
         {
             if (Input.GetMouseButtonDown(0))
@@ -659,7 +671,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            if (PlayerPrefs.GetInt("GameMode") == 3)
+            if (PlayerPrefs.GetInt("GameMode") == 3 || UseAI)
             {
                 if (Input.GetMouseButtonDown(0) && PlayerNumber == TurnPlayerNumber)
                 {
@@ -959,8 +971,8 @@ public class GameManager : MonoBehaviour
     {
 
         yield return new WaitForSeconds(3f);
-        // After three seconds, requests the current challenge state from the backend. Errors are
-        // only logged.
+        // After three seconds, requests the current challenge state from the backend and handles
+        // its last turn as a turn message. Errors are only logged.
         new GetChallengeRequest().SetChallengeInstanceId(CurrentGame.challengeID)
         .Send((response) =>
                     {
@@ -968,13 +980,17 @@ public class GameManager : MonoBehaviour
                         {
                             Debug.Log(response.Errors);
                         }
+                        else
+                        {
+                            TurnTakenHandler(new ChallengeTurnTakenMessage { Challenge = response.Challenge });
+                        }
                     });
 
     }
 
     public void RefreshButton()
     {
-
+        StartCoroutine(WaitForOpponent());
     }
     public void BackToMenuButton()
     {

@@ -285,7 +285,9 @@ public class GameManager : MonoBehaviour
 
         Vector3 distanceMoved = Vector3.one;
 
-        startTime = Time.time;
+        // Set one frame back, so that the first step of a walk already moves the piece; a step
+        // that moves nothing ends the walk.
+        startTime = Time.time - Time.deltaTime;
         journeyLength = Vector3.Distance(gamepiece.transform.position, cell.Position);
         Debug.Log(journeyLength);
         string AnimationName;
@@ -556,14 +558,15 @@ public class GameManager : MonoBehaviour
                 hasEnemyBelow = true;
                 enemyGamepieces.Add(enemy);
             }
+            // "Left" means an x value one lower, as for the winning cells above.
             if (enemy.CurrentCell.CellID.x - gamepiece.CurrentCell.CellID.x + 1 == 0)
             {
-                hasEnemyOnRight = true;
+                hasEnemyOnLeft = true;
                 enemyGamepieces.Add(enemy);
             }
             if (enemy.CurrentCell.CellID.x - gamepiece.CurrentCell.CellID.x - 1 == 0)
             {
-                hasEnemyOnLeft = true;
+                hasEnemyOnRight = true;
                 enemyGamepieces.Add(enemy);
             }
         }

@@ -207,7 +207,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!field.IsNotSerialized)
+                    if (!field.Attributes.HasFlag(FieldAttributes.NotSerialized))
                         field.SetValue(copy, CopyValue(field.GetValue(original), copies));
                 }
             }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
@@ -15,7 +16,7 @@ namespace GameSparks.Core
         public string GetString(string key) => TryGetValue(key, out object value) ? value?.ToString() : null;
         public int? GetInt(string key) => TryGetValue(key, out object value) && value != null ? Convert.ToInt32(value) : null;
         public List<string> GetStringList(string key) => TryGetValue(key, out object value) ? value as List<string> : null;
-        public string JSON => JsonSerializer.Serialize(this);
+        public string JSON => JsonSerializer.Serialize(this, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         public override string ToString() => JSON;
     }
 

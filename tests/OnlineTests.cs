@@ -20,7 +20,7 @@ public class OnlineTests
         return Play.Run("press APIManager MultiPlayerClick", "wait 0.1");
     }
 
-    static ListChallengeResponse List(string state)
+    internal static ListChallengeResponse List(string state)
     {
         ListChallengeResponse list = null;
         new ListChallengeRequest().SetShortCode("tafl").SetState(state).SetEntryCount(50).Send(r => list = r);
@@ -39,18 +39,23 @@ public class OnlineTests
             .SetUsersToChallenge(friends.Friends.Where(f => f.DisplayName == to).Select(f => f.Id).ToList()).Send(null);
     }
 
-    /// <summary>Ann challenges Bob and Bob accepts; then the local program signs in as the user and opens the game.</summary>
-    static string OpenGame(string user)
+    /// <summary>Ann challenges Bob and Bob accepts; Ann may make a first move; then the local program signs in as the user and opens the game.</summary>
+    internal static string OpenGame(string user, string from = null, string to = null)
     {
         Play.Start();
         Challenge("Ann Lee", "Bob Ray");
         Play.As("Bob Ray");
         new AcceptChallengeRequest().SetChallengeInstanceId(List("RECEIVED").ChallengeInstances[0].ChallengeId).Send(null);
+        if (from != null)
+        {
+            Play.As("Ann Lee");
+            TakeTurn(from, to, 2);
+        }
         SignIn(user);
         return Play.Run("press Challenges GetRunningChallenges", "wait 0.1", "press RunningGame(Clone) StartGame", "wait 0.2");
     }
 
-    static GSResponse TakeTurn(string from, string to, int playerNumber)
+    internal static GSResponse TakeTurn(string from, string to, int playerNumber)
     {
         GSResponse response = null;
         new LogChallengeEventRequest().SetChallengeInstanceId(List("RUNNING").ChallengeInstances[0].ChallengeId).SetEventKey("takeTurn")

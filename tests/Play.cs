@@ -22,12 +22,18 @@ static class Play
         foreach (string command in commands)
             lines.Add(command);
         lines.CompleteAdding();
+        return Output(() => Program.Run(lines, false));
+    }
+
+    /// <summary>What the action prints, the game's log included.</summary>
+    public static string Output(Action action)
+    {
         TextWriter console = Console.Out;
         StringWriter output = new StringWriter();
         Console.SetOut(output);
         try
         {
-            Program.Run(lines, false);
+            action();
         }
         finally
         {

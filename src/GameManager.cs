@@ -198,14 +198,14 @@ public class GameManager : MonoBehaviour
             StopCoroutine(turnTimer);
         }
         turnTimer = StartCoroutine(TurnTime());
-        if (UseAI && playerNumber == 2)
-        {
-            AIMove();
-        }
         // Turning the overview camera off and on restarts it, so Cinemachine blends back to it
         // after an action camera.
         Overview.gameObject.SetActive(false);
         Overview.gameObject.SetActive(true);
+        if (UseAI && playerNumber == 2)
+        {
+            AIMove();
+        }
     }
 
     /// <summary>

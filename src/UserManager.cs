@@ -20,8 +20,11 @@ public class UserManager : MonoBehaviour {
     // Use this for initialization
     void Start ()
     {
-        //Just a super quick singleton
-        instance = this;
+        //Just a super quick singleton; the one kept from an earlier menu scene stays
+        if (instance == null)
+        {
+            instance = this;
+        }
 	}
 
     public void UpdateInformation()

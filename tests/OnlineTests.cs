@@ -197,6 +197,7 @@ public class OnlineTests
         Challenge("Ann Lee", "Bob Ray");
         Play.As("Bob Ray");
         new AcceptChallengeRequest().SetChallengeInstanceId(List("RECEIVED").ChallengeInstances[0].ChallengeId).Send(null);
+        Play.Run("press Menu SinglePlayerClick", "wait 0.1", "press MainCamera BackToMenuButton", "wait 0.1");
         SignIn("Ann Lee");
         string output = Play.Run("press Challenges GetRunningChallenges", "wait 0.1", "show");
         Assert.Contains("ChallengeLabel: Ann vs Bob", output);

@@ -242,15 +242,10 @@ namespace UnityEngine
     public class Animation : Component
     {
         [NonSerialized] readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-        public string playing;
 
         public AnimationState this[string name] => states.TryGetValue(name, out AnimationState state) ? state : states[name] = new AnimationState();
 
-        public bool Play(string animation)
-        {
-            playing = animation;
-            return true;
-        }
+        public bool Play(string animation) => true;
     }
 
     public class Animator : Component

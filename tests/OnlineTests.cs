@@ -27,8 +27,6 @@ public class OnlineTests
         return list;
     }
 
-    static string IdOf(string user) => UserManager.instance.UserName == user ? UserManager.instance.UserID : null;
-
     static void Challenge(string from, string to)
     {
         Play.As(to);
@@ -39,13 +37,18 @@ public class OnlineTests
             .SetUsersToChallenge(friends.Friends.Where(f => f.DisplayName == to).Select(f => f.Id).ToList()).Send(null);
     }
 
+    static void AcceptedChallenge()
+    {
+        Challenge("Ann Lee", "Bob Ray");
+        Play.As("Bob Ray");
+        new AcceptChallengeRequest().SetChallengeInstanceId(List("RECEIVED").ChallengeInstances[0].ChallengeId).Send(null);
+    }
+
     /// <summary>Ann challenges Bob and Bob accepts; Ann may make a first move; then the local program signs in as the user and opens the game.</summary>
     internal static string OpenGame(string user, string from = null, string to = null)
     {
         Play.Start();
-        Challenge("Ann Lee", "Bob Ray");
-        Play.As("Bob Ray");
-        new AcceptChallengeRequest().SetChallengeInstanceId(List("RECEIVED").ChallengeInstances[0].ChallengeId).Send(null);
+        AcceptedChallenge();
         if (from != null)
         {
             Play.As("Ann Lee");
@@ -194,9 +197,7 @@ public class OnlineTests
     {
         string store = Path.GetTempFileName();
         Play.Start(store);
-        Challenge("Ann Lee", "Bob Ray");
-        Play.As("Bob Ray");
-        new AcceptChallengeRequest().SetChallengeInstanceId(List("RECEIVED").ChallengeInstances[0].ChallengeId).Send(null);
+        AcceptedChallenge();
         Play.Run("press Menu SinglePlayerClick", "wait 0.1", "press MainCamera BackToMenuButton", "wait 0.1");
         SignIn("Ann Lee");
         string output = Play.Run("press Challenges GetRunningChallenges", "wait 0.1", "show");

@@ -91,7 +91,7 @@ namespace GameSparks.Api.Requests
 
     public class CreateChallengeRequest : GSRequest<GSResponse>
     {
-        string shortCode, message;
+        string shortCode;
         DateTime endTime;
         List<string> users = new List<string>();
 
@@ -113,11 +113,7 @@ namespace GameSparks.Api.Requests
             return this;
         }
 
-        public CreateChallengeRequest SetChallengeMessage(string text)
-        {
-            message = text;
-            return this;
-        }
+        public CreateChallengeRequest SetChallengeMessage(string text) => this;
 
         internal override GSResponse Serve(Store store, Player me)
         {

@@ -25,6 +25,10 @@ public class FriendManager : MonoBehaviour {
 		}
     //starts with a blank list of friends
 		new ListGameFriendsRequest ().Send ((response) => {
+			// A failed request leaves the grid empty.
+			if (response.HasErrors) {
+				return;
+			}
       //creates a new friend and pupulates all their details such as the fbid
       //adds the friends to both the list and the grid
 			foreach (var friend in response.Friends) {

@@ -48,10 +48,11 @@ public class GameManager : MonoBehaviour
     float startTime;
     float journeyLength;
     Coroutine turnTimer;
+    bool moveRunning;
 
     /// <summary>
     /// In online mode the listener is registered in Awake, so opponent turns are received as soon
-    /// as the scene exists.
+    /// as the scene exists, and removed when the scene is left.
     /// </summary>
     void Awake()
     {
@@ -59,6 +60,10 @@ public class GameManager : MonoBehaviour
         {
             GameSparks.Api.Messages.ChallengeTurnTakenMessage.Listener += TurnTakenHandler;
         }
+    }
+    void OnDestroy()
+    {
+        GameSparks.Api.Messages.ChallengeTurnTakenMessage.Listener -= TurnTakenHandler;
     }
     /// <summary>
     /// Messages stamped with the local player's number are echoes of our own move, and they show
@@ -234,6 +239,8 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public IEnumerator MoveGamepiece(Gamepiece gamepiece, Cell cell)
     {
+        // No click starts another move until this one hands the turn over.
+        moveRunning = true;
         // LastCell must be recorded before CurrentCell is overwritten below, because the online
         // turn message sends LastCell as "movedFrom".
         gamepiece.LastCell = gamepiece.CurrentCell;
@@ -351,11 +358,11 @@ public class GameManager : MonoBehaviour
                 if (Vector3.Distance(gamepiece.transform.position, actualCellToJumpOn.Position) < 0.5f)
                 {
                     gamepiece.Animate("idle-01");
-                    StopCoroutine(footsteps);
                     break;
                 }
                 yield return new WaitForSeconds(0.007f);
             }
+            StopCoroutine(footsteps);
 
             // startTime is not reset after the jump, so the second leg starts with a fraction that
             // is already large.
@@ -373,11 +380,11 @@ public class GameManager : MonoBehaviour
                 distanceMoved = lastPos - gamepiece.transform.position;
                 if (Vector3.Distance(gamepiece.transform.position, cell.Position) < 0.5f)
                 {
-                    StopCoroutine(footsteps);
                     break;
                 }
                 yield return new WaitForSeconds(0.007f);
             }
+            StopCoroutine(footsteps);
             gamepiece.Animate("idle-01");
             yield return new WaitForSeconds(1.5f);
         }
@@ -394,11 +401,11 @@ public class GameManager : MonoBehaviour
                 distanceMoved = lastPos - gamepiece.transform.position;
                 if (Vector3.Distance(gamepiece.transform.position, cell.Position) < 0.5f)
                 {
-                    StopCoroutine(footsteps);
                     break;
                 }
                 yield return new WaitForSeconds(0.007f);
             }
+            StopCoroutine(footsteps);
             gamepiece.Animate("idle-01");
             yield return new WaitForSeconds(1.5f);
         }
@@ -456,6 +463,7 @@ public class GameManager : MonoBehaviour
         // In online mode (GameMode 3) only the client whose turn it was sends the move. The other
         // client replays it through TurnTakenHandler. The turn then passes to the other player
         // locally in every mode.
+        moveRunning = false;
         if (TurnPlayerNumber == 1)
         {
             if (PlayerNumber == TurnPlayerNumber && PlayerPrefs.GetInt("GameMode") == 3)
@@ -630,13 +638,18 @@ public class GameManager : MonoBehaviour
     {
         // GameMode 2 is local two-player: either side clicks on their own turn. GameMode 3 and
         // play against the AI only accept clicks when the local player number matches the turn.
+        // No mode takes clicks while a move runs.
         if (PlayerPrefs.GetInt("GameMode") == 2)
         {
-            if (Input.GetMouseButtonDown(0))
+            if (Input.GetMouseButtonDown(0) && !moveRunning)
             {
                 var ray = GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
                 RaycastHit hit;
-                Physics.Raycast(ray, out hit);
+                // A click that hits nothing does nothing.
+                if (!Physics.Raycast(ray, out hit))
+                {
+                    return;
+                }
                 if (hit.collider.CompareTag("Gamepiece"))
                 {
                     // Only the side whose turn it is can select a piece. Selecting another piece
@@ -676,11 +689,14 @@ public class GameManager : MonoBehaviour
         {
             if (PlayerPrefs.GetInt("GameMode") == 3 || UseAI)
             {
-                if (Input.GetMouseButtonDown(0) && PlayerNumber == TurnPlayerNumber)
+                if (Input.GetMouseButtonDown(0) && PlayerNumber == TurnPlayerNumber && !moveRunning)
                 {
                     var ray = GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
                     RaycastHit hit;
-                    Physics.Raycast(ray, out hit);
+                    if (!Physics.Raycast(ray, out hit))
+                    {
+                        return;
+                    }
                     if (hit.collider.CompareTag("Gamepiece"))
                     {
                         if (hit.collider.GetComponent<Gamepiece>().PlayerNumber == TurnPlayerNumber)

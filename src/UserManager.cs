@@ -32,8 +32,11 @@ public class UserManager : MonoBehaviour {
 
         new AccountDetailsRequest().Send((response) =>
         {
-            // Expects the account to carry an "FB" external id.
-            UpdateGUI(response.DisplayName, response.UserId, response.ExternalIds.GetString("FB").ToString());
+            // Expects the account to carry an "FB" external id. A failed request changes nothing.
+            if (!response.HasErrors)
+            {
+                UpdateGUI(response.DisplayName, response.UserId, response.ExternalIds.GetString("FB").ToString());
+            }
         });
     }
     public void UpdateGUI(string name, string uid, string fbid)
@@ -51,6 +54,12 @@ public class UserManager : MonoBehaviour {
         yield return www;
         // The 25x25 size is a placeholder; LoadImageIntoTexture resizes the texture to the
         // downloaded image.
+        // The picture of an earlier update is released first.
+        if (profileSprite != null)
+        {
+            Destroy(profileSprite.texture);
+            Destroy(profileSprite);
+        }
         Texture2D tempPic = new Texture2D(25,25);
         www.LoadImageIntoTexture(tempPic);
         profileSprite = Sprite.Create(tempPic, new Rect(0, 0, tempPic.width, tempPic.height), new Vector2(0.5f, 0.5f));

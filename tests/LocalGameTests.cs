@@ -33,6 +33,18 @@ public class LocalGameTests
     }
 
     [Fact]
+    public void ClicksOnNothingOrWhileAMoveRunsAreIgnored()
+    {
+        Play.Start();
+        Play.Run("press Menu SinglePlayerClick", "wait 0.1");
+        Host.Click(new Vector3(1000, 1000, 0));
+        Assert.DoesNotContain("Error", Play.Run("wait 0.1"));
+        Play.Run("click 5 1", "click 2 1", "wait 0.5", "click 3 0", "click 3 1", "wait 8");
+        Assert.Equal("Defender Turn", Play.Text("PlayerName"));
+        Assert.Equal("+..AAAAA..+", Play.Board()[0]);
+    }
+
+    [Fact]
     public void TheKingOnACornerWinsForTheDefenders()
     {
         Play.Start();

@@ -15,6 +15,8 @@ public class OnlineGameTests
         Assert.Equal("Defender Turn", Play.Text("PlayerName"));
         Play.Run("click 5 3");
         Assert.NotEmpty(Play.Cell(5, 3).occupiedPiece.GetComponent<Gamepiece>().PossibleMoves);
+        Play.Run("press MainCamera BackToMenuButton", "wait 0.1");
+        Assert.Null(ChallengeTurnTakenMessage.Listener);
     }
 
     [Fact]

@@ -167,7 +167,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void TheTimerFiresOnceAnIntervalCarriesTheRemainderAndStops()
+    public void TheTimerFiresOnceAnIntervalCarriesTheRemainderAndStopsEvenFromItsCallback()
     {
         TimerController controller = new TimerController();
         UnityTimer timer = new UnityTimer();
@@ -190,6 +190,17 @@ public class OnlineTests
         controller.Update();
         timer.Update(1000);
         Assert.Equal(3, fired);
+
+        UnityTimer first = new UnityTimer(), second = new UnityTimer();
+        first.SetController(controller);
+        second.SetController(controller);
+        first.Initialize(0, () => { fired++; first.Stop(); });
+        second.Initialize(0, () => fired++);
+        System.Threading.Thread.Sleep(2);
+        controller.Update();
+        System.Threading.Thread.Sleep(2);
+        controller.Update();
+        Assert.Equal(6, fired);
     }
 
     [Fact]

@@ -1,7 +1,7 @@
 // Stand-in for the game engine's player loop (UnityEngine). The public members here are the few
 // that only the host uses (example/ and the tests): register a scene builder, run one frame, give
 // a click, list the scene's objects, quit requested, and reset between tests. The rest is the loop
-// itself: scene loads, Awake/Start/Update, coroutines, deferred destruction and time.
+// itself: scene loads, Awake/Start/Update/OnDestroy, coroutines, deferred destruction and time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -113,6 +113,8 @@ namespace UnityEngine
         {
             foreach (Transform child in gameObject.transform.children.ToList())
                 DestroyNow(child.gameObject);
+            foreach (MonoBehaviour behaviour in gameObject.components.OfType<MonoBehaviour>().Where(b => b.awoken))
+                Call(behaviour, "OnDestroy");
             gameObject.destroyed = true;
             objects.Remove(gameObject);
         }

@@ -44,6 +44,9 @@ namespace UnityEngine
         /// <summary>Takes effect at the end of the frame; the children go too.</summary>
         public static void Destroy(GameObject obj) => Host.destroyQueue.Add(obj);
 
+        /// <summary>An asset such as a texture or sprite goes at once.</summary>
+        public static void Destroy(Object obj) => obj.destroyed = true;
+
         /// <summary>Keeps a root object and its children across scene loads.</summary>
         public static void DontDestroyOnLoad(GameObject target)
         {

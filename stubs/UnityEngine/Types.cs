@@ -288,7 +288,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
+        public Texture2D texture;
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
     /// <summary>There is no network here: a request completes at the next frame with no data.</summary>

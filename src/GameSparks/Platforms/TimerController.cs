@@ -29,9 +29,8 @@ namespace GameSparks.Platforms
 
             timeOfLastUpdate += timeSinceLastUpdate;
 
-            // Adding or removing a timer while this loop runs makes the List enumerator throw.
-            // That includes calling Stop from inside a callback.
-            foreach (IControlledTimer timer in timers)
+            // The loop runs over a copy, so a callback may add or stop a timer, its own included.
+            foreach (IControlledTimer timer in timers.ToArray())
             {
                 timer.Update(timeSinceLastUpdate);
             }

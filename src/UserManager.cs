@@ -52,14 +52,14 @@ public class UserManager : MonoBehaviour {
     {
         WWW www = new WWW("http://graph.facebook.com/" + facebookID + "/picture?width=212&height=212");
         yield return www;
-        // The 25x25 size is a placeholder; LoadImageIntoTexture resizes the texture to the
-        // downloaded image.
         // The picture of an earlier update is released first.
         if (profileSprite != null)
         {
             Destroy(profileSprite.texture);
             Destroy(profileSprite);
         }
+        // The 25x25 size is a placeholder; LoadImageIntoTexture resizes the texture to the
+        // downloaded image.
         Texture2D tempPic = new Texture2D(25,25);
         www.LoadImageIntoTexture(tempPic);
         profileSprite = Sprite.Create(tempPic, new Rect(0, 0, tempPic.width, tempPic.height), new Vector2(0.5f, 0.5f));

@@ -739,7 +739,7 @@ public class GameManager : MonoBehaviour
     {
         if (gamePiece.CurrentCell.CellID.x <= 5 && gamePiece.CurrentCell.CellID.y <= 5)
         {
-            TopDownCamera.CameraComposerTarget = gamePiece.gameObject.transform;
+            TopDownCamera.LookAt = gamePiece.gameObject.transform;
             TopDownCamera.gameObject.SetActive(false);
             TopDownCamera.gameObject.SetActive(true);
             TopDownCameraE.gameObject.SetActive(false);
@@ -748,7 +748,7 @@ public class GameManager : MonoBehaviour
         }
         else if (gamePiece.CurrentCell.CellID.x > 5 && gamePiece.CurrentCell.CellID.y <= 5)
         {
-            TopDownCameraE.CameraComposerTarget = gamePiece.gameObject.transform;
+            TopDownCameraE.LookAt = gamePiece.gameObject.transform;
             TopDownCameraE.gameObject.SetActive(false);
             TopDownCameraE.gameObject.SetActive(true);
             TopDownCameraS.gameObject.SetActive(false);
@@ -757,7 +757,7 @@ public class GameManager : MonoBehaviour
         }
         else if (gamePiece.CurrentCell.CellID.x <= 5 && gamePiece.CurrentCell.CellID.y > 5)
         {
-            TopDownCameraW.CameraComposerTarget = gamePiece.gameObject.transform;
+            TopDownCameraW.LookAt = gamePiece.gameObject.transform;
             TopDownCameraW.gameObject.SetActive(false);
             TopDownCameraW.gameObject.SetActive(true);
             TopDownCamera.gameObject.SetActive(false);
@@ -766,7 +766,7 @@ public class GameManager : MonoBehaviour
         }
         else if (gamePiece.CurrentCell.CellID.x > 5 && gamePiece.CurrentCell.CellID.y > 5)
         {
-            TopDownCameraS.CameraComposerTarget = gamePiece.gameObject.transform;
+            TopDownCameraS.LookAt = gamePiece.gameObject.transform;
             TopDownCameraS.gameObject.SetActive(false);
             TopDownCameraS.gameObject.SetActive(true);
             TopDownCamera.gameObject.SetActive(false);

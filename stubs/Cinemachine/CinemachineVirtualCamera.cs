@@ -1,10 +1,10 @@
-// Stand-in for the virtual camera of the camera package (Cinemachine): it only keeps its target.
+// Stand-in for the virtual camera of the camera package (Cinemachine): it only keeps the target it looks at.
 using UnityEngine;
 
 namespace Cinemachine
 {
     public class CinemachineVirtualCamera : Component
     {
-        public Transform CameraComposerTarget;
+        public Transform LookAt;
     }
 }

@@ -54,7 +54,7 @@ public class APIManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Both branches end in ConnectGameSparksToGameSparks. FB.Init calls it only once the SDK has
+    /// Both branches end in ConnectFacebookToGameSparks. FB.Init calls it only once the SDK has
     /// initialised.
     /// </summary>
     private void fbconnect()
@@ -63,12 +63,12 @@ public class APIManager : MonoBehaviour {
         if (!FB.IsInitialized) // connect with facebook, the FB is a facebook class
         {
             Debug.Log("Initializing Facebook...");
-            FB.Init(ConnectGameSparksToGameSparks, null);//activates the callback method (ConnectGameSparksToGameSparks)
+            FB.Init(ConnectFacebookToGameSparks, null);//activates the callback method (ConnectFacebookToGameSparks)
         }
         else // it's initialized
         {
             FB.ActivateApp(); // activeApp is a method in the unity FB sdk which handles the tracking of the app
-            ConnectGameSparksToGameSparks();
+            ConnectFacebookToGameSparks();
         }
     }
 
@@ -76,7 +76,7 @@ public class APIManager : MonoBehaviour {
     /// If the SDK is not initialised, this goes back through fbconnect, which initialises it and
     /// then returns here.
     /// </summary>
-    void ConnectGameSparksToGameSparks()
+    void ConnectFacebookToGameSparks()
     {
         if (FB.IsInitialized)
         {

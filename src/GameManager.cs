@@ -781,8 +781,8 @@ public class GameManager : MonoBehaviour
     /// </summary>
     Gamepiece ClosestPieceTo(Gamepiece target)
     {
-        float closest3 = 100;
-        float closest2 = 100;
+        float closestDistance = 100;
+        float pieceDistance = 100;
         Gamepiece closest = AIPieces[0];
         foreach (Gamepiece piece in AIPieces)
         {
@@ -802,12 +802,12 @@ public class GameManager : MonoBehaviour
 
             // Distance is measured in cell coordinates, not world units. For example, (2,3) to
             // (5,7) is 5.
-            closest3 = Vector2.Distance(closest.CurrentCell.CellID, target.CurrentCell.CellID);
-            closest2 = Vector2.Distance(piece.CurrentCell.CellID, target.CurrentCell.CellID);
-            if (closest2 < closest3)
+            closestDistance = Vector2.Distance(closest.CurrentCell.CellID, target.CurrentCell.CellID);
+            pieceDistance = Vector2.Distance(piece.CurrentCell.CellID, target.CurrentCell.CellID);
+            if (pieceDistance < closestDistance)
             {
                 closest = piece;
-                closest3 = closest2;
+                closestDistance = pieceDistance;
             }
         }
         return closest;

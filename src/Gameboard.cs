@@ -193,11 +193,11 @@ public class Gameboard : MonoBehaviour {
 						CellCollider.GetComponent<MeshRenderer>().material.color = Camera.main.gameObject.GetComponent<GameManager>().KingColor;
 						GameboardCells[x, z].CellMesh.GetComponent<Renderer>().material = KingCellMat;
 						GameboardCells[x, z].IsOccupied = true;
-						Vector3 pos_ = GameboardCells[x, z].Position;
+						Vector3 kingPosition = GameboardCells[x, z].Position;
 						// The king model is raised 4.45 units above its cell, unlike the other
 						// pieces.
-						pos_.y += 4.45f;
-						GameboardCells[x, z].occupiedPiece = Instantiate(King, pos_,
+						kingPosition.y += 4.45f;
+						GameboardCells[x, z].occupiedPiece = Instantiate(King, kingPosition,
 						Quaternion.Euler(0, 180f, 0), transform) as GameObject;
 
 						GameboardCells[x, z].occupiedPiece.GetComponent<Gamepiece>().CurrentCell = GameboardCells[x, z];

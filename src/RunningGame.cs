@@ -21,12 +21,12 @@ public class RunningGame : MonoBehaviour {
         //Just prints
         challengeLabel.text = playerNames[0].Split(' ')[0] + " vs " + playerNames[1].Split(' ')[0];
         // The challenger becomes the attacker; every other id in the list is taken as defender.
-        foreach (string name in playerIds)
+        foreach (string playerId in playerIds)
         {
-            if (name == challengerId)
-                AttackerID = name;
+            if (playerId == challengerId)
+                AttackerID = playerId;
             else
-                DefenderID = name;
+                DefenderID = playerId;
         }
 
         // Turn status holds the id of the player to move, compared against the signed-in user's

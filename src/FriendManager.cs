@@ -33,7 +33,7 @@ public class FriendManager : MonoBehaviour {
       //adds the friends to both the list and the grid
 			foreach (var friend in response.Friends) {
 				Debug.Log(friend.DisplayName);
-				GameObject myEntry = Instantiate(friendEntryPrefab) as GameObject;
+				GameObject myEntry = Instantiate(friendEntryPrefab);
 				myEntry.transform.SetParent(friendsgrid.transform,false);
 				myEntry.GetComponent<FriendEntry>().name = friend.DisplayName;
 				myEntry.GetComponent<FriendEntry>().uid = friend.Id;

@@ -821,8 +821,7 @@ public class GameManager : MonoBehaviour
     {
         List<Cell> potentialMoves = new List<Cell>();
 
-        List<Cell> moves = new List<Cell>();
-        moves = gamePiece.FindPossibleMoves(gamePiece.CurrentCell.CellID, gamePiece.PlayerNumber > 1 ? Player2Color : Player1Color);
+        List<Cell> moves = gamePiece.FindPossibleMoves(gamePiece.CurrentCell.CellID, gamePiece.PlayerNumber > 1 ? Player2Color : Player1Color);
 
         foreach (Cell potentialCell in moves)
         {

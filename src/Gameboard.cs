@@ -95,8 +95,8 @@ public class Gameboard : MonoBehaviour {
             {
 				// Z is negated so higher z rows lie further back in world space; for example cell
 				// (2,3) with spacing 2 sits at (4, -1.3, -6).
-				CellCollider = Instantiate(CellMesh, new Vector3(x * CellSpacing, -1.3f, -z * CellSpacing), Quaternion.Euler(0,0,0),transform) as GameObject;
-				GameboardCells[x, z] = CellCollider.AddComponent<Cell>() as Cell;
+				CellCollider = Instantiate(CellMesh, new Vector3(x * CellSpacing, -1.3f, -z * CellSpacing), Quaternion.Euler(0,0,0),transform);
+				GameboardCells[x, z] = CellCollider.AddComponent<Cell>();
 				GameboardCells[x, z].CellMesh = CellCollider;
 				GameboardCells[x, z].Position = new Vector3(x * CellSpacing, -1.3f, -z * CellSpacing);
 				GameboardCells[x, z].CellID = new Vector2(x, z);
@@ -159,7 +159,7 @@ public class Gameboard : MonoBehaviour {
 							}
 
 							GameboardCells[x, z].occupiedPiece = Instantiate(Enemy, GameboardCells[x, z].Position,
-							rot, transform) as GameObject;
+							rot, transform);
 
                             GameboardCells[x, z].occupiedPiece.GetComponent<Gamepiece>().CurrentCell = GameboardCells[x, z];
 							GameboardCells[x, z].occupiedPiece.GetComponent<Gamepiece>().PlayerNumber = 2;
@@ -178,7 +178,7 @@ public class Gameboard : MonoBehaviour {
 							CellCollider.GetComponent<MeshRenderer>().material.color = Camera.main.gameObject.GetComponent<GameManager>().Player1Color;
 							GameboardCells[x, z].IsOccupied = true;
 							GameboardCells[x, z].occupiedPiece = Instantiate(Guard, GameboardCells[x, z].Position,
-							Quaternion.Euler(0, 180f, 0), transform) as GameObject;
+							Quaternion.Euler(0, 180f, 0), transform);
 
 							GameboardCells[x, z].occupiedPiece.GetComponent<Gamepiece>().CurrentCell = GameboardCells[x, z];
 							GameboardCells[x, z].occupiedPiece.GetComponent<Gamepiece>().PlayerNumber = 1;
@@ -198,7 +198,7 @@ public class Gameboard : MonoBehaviour {
 						// pieces.
 						kingPosition.y += 4.45f;
 						GameboardCells[x, z].occupiedPiece = Instantiate(King, kingPosition,
-						Quaternion.Euler(0, 180f, 0), transform) as GameObject;
+						Quaternion.Euler(0, 180f, 0), transform);
 
 						GameboardCells[x, z].occupiedPiece.GetComponent<Gamepiece>().CurrentCell = GameboardCells[x, z];
 						GameboardCells[x, z].occupiedPiece.GetComponent<Gamepiece>().PlayerNumber = 1;
